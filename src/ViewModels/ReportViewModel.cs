@@ -111,8 +111,8 @@ namespace InfractionTracker.ViewModels
 
             ViolationList.AddRange(violations);
 
-            // Driver ids are ordered by how many violation rows each has, most first; whether
-            // Drivers keeps that order depends on what GetDriversByIdAsync returns.
+            // Driver ids are ordered by how many violation rows each has, most first; Drivers is
+            // filled in that order, whatever order GetDriversByIdAsync returns them in.
             var driverIds = violations
                 .GroupBy(v => v.DriverId)
                 .OrderByDescending(d => d.Count())
@@ -124,7 +124,7 @@ namespace InfractionTracker.ViewModels
             var driverlist = await dbContext.GetDriversByIdAsync(driverIds).ConfigureAwait(false);
             if (driverlist == null || !driverlist.Any()) return;
 
-            foreach (var driver in driverlist)
+            foreach (var driver in driverlist.OrderBy(d => driverIds.IndexOf(d.DriverId)))
             {
                 Drivers.Add(driver);
             }

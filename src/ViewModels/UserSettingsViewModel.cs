@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using InfractionTracker.Commands;
+using InfractionTracker.Models;
 using InfractionTracker.Services;
 using InfractionTracker.Views;
 using Microsoft.Win32;

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace InfractionTracker
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,72 @@
+using InfractionTracker.Models;
+using InfractionTracker.Services;
+using InfractionTracker.ViewModels;
+
+namespace InfractionTracker.Tests;
+
+public class ProgramTests
+{
+    [Fact]
+    public void MvrReportDateSetsTheNextDueDateAndDayCountsFollowTheDates()
+    {
+        var driver = new Driver { MvrReportDate = new DateTime(2023, 3, 1) };
+        Assert.Equal(new DateTime(2024, 2, 29), driver.NextMvrDueDate);
+
+        driver.MvrReportDate = null;
+        Assert.Equal(new DateTime(2024, 2, 29), driver.NextMvrDueDate);
+
+        driver.NextMvrDueDate = DateTime.Today.AddDays(30);
+        driver.DriversLicenseExpiration = DateTime.Today.AddDays(-1);
+        Assert.Equal(("30", "-1", "0"), (driver.DaysToMvrExpiration, driver.DaysToDlExpiration, driver.DaysToDotExpiration));
+    }
+
+    [Fact]
+    public void DriverPickerSplitsDriversByIsActive()
+    {
+        var db = TestDatabase.Create();
+        db.AddDriver("Adams", "Amy");
+        db.AddDriver("Baker", "Bob", active: false);
+
+        var viewModel = new DriverPickerViewModel(db);
+        Assert.Equal("Adams, Amy", Assert.Single(viewModel.ActiveDrivers).FullName);
+        Assert.Equal("Baker, Bob", Assert.Single(viewModel.InactiveDrivers).FullName);
+    }
+
+    [Fact]
+    public async Task DriverServiceAddsAndListsDrivers()
+    {
+        var service = new DriverService(TestDatabase.Create());
+        service.AddDriver(new Driver { LastName = "Adams", FirstName = "Amy" });
+        await service.AddDriverAsync(new Driver { LastName = "Baker", FirstName = "Bob" });
+
+        Assert.Equal(["Adams, Amy", "Baker, Bob"], service.GetAllDrivers().Select(d => d.FullName).Order());
+    }
+
+    [Fact]
+    public void ReleaseNotesAreReadFromTheFileBesideTheProgram()
+    {
+        var start = Directory.GetCurrentDirectory();
+        var empty = Directory.CreateTempSubdirectory().FullName;
+        try
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            var notes = new ReleaseNotesViewModel();
+            Assert.Equal(File.ReadAllText("release-notes.txt"), notes.ReleaseNotes);
+            Assert.StartsWith("Release Notes - v", notes.Version);
+
+            Directory.SetCurrentDirectory(empty);
+            Assert.Equal("Could not read release notes!", new ReleaseNotesViewModel().ReleaseNotes);
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(start);
+        }
+    }
+
+    [Fact]
+    public void MissingConnectionStringReadsNotFound()
+    {
+        TestDatabase.Create();
+        Assert.Equal("Not Found", new SettingsService().ReadConnectionString("NoSuchDb"));
+    }
+}
