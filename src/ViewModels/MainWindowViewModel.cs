@@ -122,8 +122,7 @@ namespace InfractionTracker.ViewModels
             if (settingsService.ReadConnectionString("PrimaryDb") == "Not Found")
             {
                 SetDbConnection();
-                // This context is overwritten a few lines below by the injected one, so only the
-                // stored connection string persists from this branch.
+                // Replaces the injected context, so the path just stored is the one used below.
                 dbContext = new ItDbContext(settingsService);
             }
 
@@ -138,11 +137,11 @@ namespace InfractionTracker.ViewModels
                 "YES", "NO", "WRONG", "AM", "N/A"
             };
 
+            // Must run before Migrate, because migrating an unreachable database would throw.
+            dbContext = TestConnection(dbContext);
+
             // From here on every query and save goes through this single context instance.
             this.dbContext = dbContext;
-
-            // Must run before Migrate, because migrating an unreachable database would throw.
-            TestConnection();
 
             // apply pending database migrations
             dbContext.Database.Migrate();
@@ -212,14 +211,18 @@ namespace InfractionTracker.ViewModels
         }
 
         /// <summary>
-        /// Only asks for a new path; the context already built keeps its old connection.
+        /// Asks for a new path when the database cannot be reached, and returns a context built on
+        /// the path chosen; otherwise the context given.
         /// </summary>
-        private void TestConnection()
+        private ItDbContext TestConnection(ItDbContext dbContext)
         {
             if (!dbContext.Database.CanConnect())
             {
                 SetDbConnection();
+                return new ItDbContext(settingsService);
             }
+
+            return dbContext;
         }
 
         /// <summary>
@@ -448,8 +451,9 @@ namespace InfractionTracker.ViewModels
                 truck = updatedTruck;
                 dbContext.Trucks.Update(truck);
                 dbContext.SaveChanges();
-                // Replaces the collection, but this property raises no change notification.
+                // Replaces the collection, so the window is told to bind to the new one.
                 TruckList = new((from t in dbContext.Trucks select t).ToList());
+                NotifyPropertyChanged(nameof(TruckList));
             }
         }
 
@@ -678,8 +682,12 @@ namespace InfractionTracker.ViewModels
         
         public ICommand NextItemCommand => nextItemCommand;
 
+        /// <summary>
+        /// Moves keyboard focus on from the element given, as Tab would.
+        /// </summary>
         private static void GoToNextItem(object parameter)
         {
+            (parameter as UIElement)?.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
         }
 
         private readonly ICommand firstChildCommand;
