@@ -218,10 +218,9 @@ namespace QuestPDF.Elements
             var used = Rows(HeaderCells).Sum(r => RowHeight(r, widths, page));
             var rows = Rows(Cells);
             var taken = 0;
-            while (taken < rows.Count && used + RowHeight(rows[taken], widths, page) <= height)
+            for (float rowHeight; taken < rows.Count && used + (rowHeight = RowHeight(rows[taken], widths, page)) <= height; taken++)
             {
-                used += RowHeight(rows[taken], widths, page);
-                taken++;
+                used += rowHeight;
             }
             if (taken == rows.Count) return (this, null);
             // A row taller than a whole page still goes somewhere, so the layout ends.
