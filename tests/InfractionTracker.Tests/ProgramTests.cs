@@ -1,11 +1,34 @@
+using System.Configuration;
 using InfractionTracker.Models;
 using InfractionTracker.Services;
 using InfractionTracker.ViewModels;
+using Microsoft.EntityFrameworkCore;
 
 namespace InfractionTracker.Tests;
 
 public class ProgramTests
 {
+    [Fact]
+    public void FirstStartConnectsToTheShippedDatabaseAndMigratesIt()
+    {
+        // The program's own output folder, where it runs: this test's output with src in place of
+        // the test project's folder.
+        var programFolder = AppContext.BaseDirectory.Replace(Path.Combine("tests", "InfractionTracker.Tests"), "src");
+        var file = new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(programFolder, "InfractionTracker.dll.config") };
+        var config = ConfigurationManager.OpenMappedExeConfiguration(file, ConfigurationUserLevel.None);
+        var shipped = Path.Combine(programFolder, config.ConnectionStrings.ConnectionStrings["PrimaryDb"].ConnectionString);
+
+        // A copy is migrated, so the program's own file stays as the build left it; File.Copy
+        // throws when the build shipped none.
+        var copy = Path.Combine(Directory.CreateTempSubdirectory().FullName, Path.GetFileName(shipped));
+        File.Copy(shipped, copy);
+        var db = TestDatabase.Open(copy);
+        Assert.True(db.Database.CanConnect());
+        db.Database.Migrate();
+        Assert.Empty(db.Database.GetPendingMigrations());
+        Assert.Empty(db.Drivers);
+    }
+
     [Fact]
     public void MvrReportDateSetsTheNextDueDateAndDayCountsFollowTheDates()
     {

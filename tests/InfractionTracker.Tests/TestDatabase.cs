@@ -23,12 +23,19 @@ internal static class TestDatabase
 
     public static ItDbContext Create()
     {
-        var dbFile = Path.Combine(Path.GetTempPath(), $"it-{Guid.NewGuid():N}.db");
-        File.WriteAllText(configFile, $"<configuration><connectionStrings><add name=\"PrimaryDb\" connectionString=\"{dbFile}\" /></connectionStrings></configuration>");
-        ConfigurationManager.RefreshSection("connectionStrings");
-        var context = new ItDbContext(new SettingsService());
+        var context = Open(Path.Combine(Path.GetTempPath(), $"it-{Guid.NewGuid():N}.db"));
         context.Database.Migrate();
         return context;
+    }
+
+    /// <summary>
+    /// Points PrimaryDb at dbFile and opens a context on it, not yet migrated.
+    /// </summary>
+    public static ItDbContext Open(string dbFile)
+    {
+        File.WriteAllText(configFile, $"<configuration><connectionStrings><add name=\"PrimaryDb\" connectionString=\"{dbFile}\" /></connectionStrings></configuration>");
+        ConfigurationManager.RefreshSection("connectionStrings");
+        return new ItDbContext(new SettingsService());
     }
 
     public static Driver AddDriver(this ItDbContext context, string last, string first, bool active = true)
