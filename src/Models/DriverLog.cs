@@ -15,12 +15,12 @@ public class DriverLog
     public int TruckId { get; set; }
     public int TaskId { get; set; }
     /// <summary>
-    /// Navigation properties start as new objects, so adding a log without loading them may make EF
-    /// Core treat them as new rows.
+    /// Navigation properties start unset, so a log added with only its ids keeps pointing at the
+    /// rows those ids name instead of making EF Core insert empty ones.
     /// </summary>
-    public Driver Driver { get; set; } = new();
-    public Truck Truck { get; set; } = new();
-    public DriverTask Task { get; set; } = new();
+    public Driver Driver { get; set; } = null!;
+    public Truck Truck { get; set; } = null!;
+    public DriverTask Task { get; set; } = null!;
     public DateTime LogDate { get; set; } = DateTime.Now;
     public string Notes { get; set; } = string.Empty;
 

@@ -25,8 +25,8 @@ public class ItDbContext : DbContext
     {
         ConnectionString = settingsService.ReadConnectionString("PrimaryDb");
         // The stored connection string is used as the SQLite file path, not as a full connection
-        // string.
-        DbPath = ConnectionString;
+        // string; a relative one names a file beside the program, whatever folder it started in.
+        DbPath = System.IO.Path.Combine(AppContext.BaseDirectory, ConnectionString);
     }
 
     protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)

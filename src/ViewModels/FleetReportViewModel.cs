@@ -89,9 +89,9 @@ public class FleetReportViewModel : BindableBase
         FleetReportItems.Clear();
         Drivers.Clear();
 
-        // ConfigureAwait(false) lets the rest of this method run off the UI thread, where the
-        // Clear and Add calls on the bound FleetReportItems collection happen.
-        var report = await dbContext.GetFleetReportAsync(StartDate, EndDate).ConfigureAwait(false);
+        // Each await resumes on the UI thread, because the bound FleetReportItems collection is
+        // filled after it.
+        var report = await dbContext.GetFleetReportAsync(StartDate, EndDate);
 
         if (report == null || !report.Any()) return;
 
@@ -101,7 +101,7 @@ public class FleetReportViewModel : BindableBase
 
         if (driverIds == null || !driverIds.Any()) return;
 
-        var drivers = await dbContext.GetDriversByIdAsync(driverIds).ConfigureAwait(false);
+        var drivers = await dbContext.GetDriversByIdAsync(driverIds);
 
         this.Drivers = drivers;
 

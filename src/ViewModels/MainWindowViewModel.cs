@@ -531,21 +531,20 @@ namespace InfractionTracker.ViewModels
         public ICommand SubmitTodaysReportCommand => submitTodaysReportCommand;
 
         /// <summary>
-        /// Rows whose driver id is not positive are skipped and stay unsaved with no message.
+        /// Rows without a saved driver and truck are skipped and stay unsaved with no message.
         /// </summary>
         private async Task SubmitTodaysReport(object parameter)
         {
             foreach (var log in TodaysLogs)
             {
-                // Assumes every row has a Driver object set; the default rows above start without
-                // one.
-                if (log.Driver.DriverId > 0)
+                // The default rows above start without a driver, and manual rows without either.
+                if (log.Driver?.DriverId > 0 && log.Truck?.TruckId > 0)
                 {
                     // A nonzero id means the row was loaded from the database, so the stored copy
                     // is updated field by field.
                     if (log.DriverLogId != 0)
                     {
-                        var existingLog = await dbContext.Logs.FirstAsync(l => l.DriverLogId == log.DriverLogId).ConfigureAwait(false);
+                        var existingLog = await dbContext.Logs.FirstAsync(l => l.DriverLogId == log.DriverLogId);
 
                         existingLog.DriverId = log.DriverId;
                         existingLog.TruckId = log.TruckId;
@@ -594,6 +593,8 @@ namespace InfractionTracker.ViewModels
                             log.IsShlComplete = false;
                         }
 
+                        // Each new log gets a task row of its own.
+                        log.Task ??= new();
                         dbContext.Logs.Add(log);
                     }
                 }
@@ -601,7 +602,7 @@ namespace InfractionTracker.ViewModels
 
             // The success box appears only when at least one row was written; nothing saved means
             // no message.
-            if (await dbContext.SaveChangesAsync().ConfigureAwait(false) > 0)
+            if (await dbContext.SaveChangesAsync() > 0)
             {
                 MessageBox.Show("Reports saved!", "Success", MessageBoxButton.OK, MessageBoxImage.Information);
             }
@@ -640,7 +641,7 @@ namespace InfractionTracker.ViewModels
             if (SelectedLog.DriverLogId > 0)
             {
                 // FirstAsync throws if another path has already removed the stored row.
-                var logToDelete = await dbContext.Logs.FirstAsync(l => l.DriverLogId == SelectedLog.DriverLogId).ConfigureAwait(false);
+                var logToDelete = await dbContext.Logs.FirstAsync(l => l.DriverLogId == SelectedLog.DriverLogId);
 
                 dbContext.Remove(logToDelete);
                 await dbContext.SaveChangesAsync();

@@ -46,8 +46,8 @@ namespace InfractionTracker.ViewModels
 
             try
             {
-                // Relative path, so the file is looked up in the current working directory.
-                ReleaseNotes = System.IO.File.ReadAllText("release-notes.txt");
+                // The file ships beside the program, whatever folder it was started from.
+                ReleaseNotes = System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "release-notes.txt"));
             }
             catch
             {

@@ -82,7 +82,7 @@ namespace InfractionTracker.ViewModels
 
             viewReportCommand = new RelayCommandAsync(ViewReportAsync, CanRunReport);
             selectDriverCommand = new RelayCommand(SelectDriver, _ => true);
-            printReportCommand = new RelayCommand(PrintReport, _ => true);
+            printReportCommand = new RelayCommand(PrintReport, _ => InfractionTotals.Count > 0);
 
             Drivers = new ObservableCollection<Driver>();
             DriverLogs = new ObservableCollection<DriverLog>();
@@ -104,9 +104,9 @@ namespace InfractionTracker.ViewModels
             Drivers.Clear();
             ViolationList.Clear();
 
-            // ConfigureAwait(false) lets the rest of this method run off the UI thread, where it
-            // then clears and fills bound ObservableCollections.
-            var violations = await dbContext.GetViolationsByDateAsync(StartDate, EndDate).ConfigureAwait(false);
+            // Each await resumes on the UI thread, where the bound Drivers collection is filled
+            // and where driver selection reads ViolationList.
+            var violations = await dbContext.GetViolationsByDateAsync(StartDate, EndDate);
             if (violations == null || !violations.Any()) return;
 
             ViolationList.AddRange(violations);
@@ -121,7 +121,7 @@ namespace InfractionTracker.ViewModels
 
             if (driverIds == null || !driverIds.Any()) return;
 
-            var driverlist = await dbContext.GetDriversByIdAsync(driverIds).ConfigureAwait(false);
+            var driverlist = await dbContext.GetDriversByIdAsync(driverIds);
             if (driverlist == null || !driverlist.Any()) return;
 
             foreach (var driver in driverlist.OrderBy(d => driverIds.IndexOf(d.DriverId)))
@@ -185,8 +185,8 @@ namespace InfractionTracker.ViewModels
         }
         public ICommand PrintReportCommand => printReportCommand;
         /// <summary>
-        /// Takes the first InfractionTotals entry, so it needs a driver selected first; with none
-        /// selected the list is empty and First throws.
+        /// Takes the first InfractionTotals entry, so the command is enabled only once a driver is
+        /// selected and that list is filled.
         /// </summary>
         private void PrintReport(object parameter)
         {

@@ -30,6 +30,20 @@ public class ProgramTests
     }
 
     [Fact]
+    public void ALogAddedByIdsKeepsPointingAtTheRowsTheyName()
+    {
+        var db = TestDatabase.Create();
+        db.AddLog(db.AddDriver("Adams", "Amy"), DateTime.Today);
+        var saved = db.Logs.Single();
+
+        db.Logs.Add(new DriverLog { DriverId = saved.DriverId, TruckId = saved.TruckId, TaskId = saved.TaskId });
+        db.SaveChanges();
+
+        Assert.Equal((1, 1, 1), (db.Drivers.Count(), db.Trucks.Count(), db.Tasks.Count()));
+        Assert.All(db.Logs, l => Assert.Equal((saved.DriverId, saved.TruckId, saved.TaskId), (l.DriverId, l.TruckId, l.TaskId)));
+    }
+
+    [Fact]
     public void MvrReportDateSetsTheNextDueDateAndDayCountsFollowTheDates()
     {
         var driver = new Driver { MvrReportDate = new DateTime(2023, 3, 1) };
@@ -69,20 +83,22 @@ public class ProgramTests
     public void ReleaseNotesAreReadFromTheFileBesideTheProgram()
     {
         var start = Directory.GetCurrentDirectory();
-        var empty = Directory.CreateTempSubdirectory().FullName;
+        var file = Path.Combine(AppContext.BaseDirectory, "release-notes.txt");
         try
         {
-            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            // Started from another folder, as from a shortcut.
+            Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
             var notes = new ReleaseNotesViewModel();
-            Assert.Equal(File.ReadAllText("release-notes.txt"), notes.ReleaseNotes);
+            Assert.Equal(File.ReadAllText(file), notes.ReleaseNotes);
             Assert.StartsWith("Release Notes - v", notes.Version);
 
-            Directory.SetCurrentDirectory(empty);
+            File.Move(file, file + ".moved");
             Assert.Equal("Could not read release notes!", new ReleaseNotesViewModel().ReleaseNotes);
         }
         finally
         {
             Directory.SetCurrentDirectory(start);
+            if (File.Exists(file + ".moved")) File.Move(file + ".moved", file);
         }
     }
 

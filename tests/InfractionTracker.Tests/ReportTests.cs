@@ -57,7 +57,10 @@ public class ReportTests
         await ((RelayCommandAsync)viewModel.ViewReportCommand).ExecuteAsync(null);
         Assert.Equal(["Baker, Bob", "Adams, Amy"], viewModel.Drivers.Select(d => d.FullName));
 
+        // Printing needs a selected driver's totals.
+        Assert.False(viewModel.PrintReportCommand.CanExecute(null));
         viewModel.SelectDriverCommand.Execute(viewModel.Drivers[0]);
+        Assert.True(viewModel.PrintReportCommand.CanExecute(null));
         Assert.True(viewModel.ShowDetail);
         Assert.Same(bob, viewModel.SelectedDriver);
         Assert.Equal(2, viewModel.TotalDays);

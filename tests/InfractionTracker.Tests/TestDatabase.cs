@@ -47,11 +47,12 @@ internal static class TestDatabase
     }
 
     /// <summary>
-    /// Saves one log on the given day; change clears the checks that were missed.
+    /// Saves one log on the given day, with a task of its own as the daily report gives it; change
+    /// clears the checks that were missed.
     /// </summary>
     public static void AddLog(this ItDbContext context, Driver driver, DateTime date, Action<DriverLog>? change = null)
     {
-        var log = new DriverLog { Driver = driver, Truck = context.Trucks.FirstOrDefault() ?? new Truck { TruckNumber = "101" }, LogDate = date };
+        var log = new DriverLog { Driver = driver, Truck = context.Trucks.FirstOrDefault() ?? new Truck { TruckNumber = "101" }, Task = new(), LogDate = date };
         change?.Invoke(log);
         context.Logs.Add(log);
         context.SaveChanges();
