@@ -147,26 +147,26 @@ namespace InfractionTracker.ViewModels
             dbContext.Database.Migrate();
 
             // init commands
-            exitCommand = new RelayCommand(action => { Exit(action); }, action => true);
-            editConfigCommand = new RelayCommand(action => { EditConfig(action); }, action => true);
-            aboutButtonCommand = new RelayCommand(action => { ViewAbout(action); }, action => true);
-            releaseNotesCommand = new RelayCommand(action => { ViewReleaseNotes(action); }, action => true);
-            editDriverCommand = new RelayCommand(action => { EditDriver(action); }, action => true);
-            deleteDriverCommand = new RelayCommandAsync(action => DeleteDriverAsync(action), action => true);
-            newDriverCommand = new RelayCommand(action => { NewDriver(action); }, action => true);
-            editTruckCommand = new RelayCommand(action => { EditTruck(action); }, action => true);
-            newTruckCommand = new RelayCommand(action => { NewTruck(action); }, action => true);
-            deleteTruckCommand = new RelayCommandAsync(action => DeleteTruckAsync(action), action => true);
-            addNewReportItemCommand = new RelayCommand(action => { AddNewReportItem(action); }, action => true);
+            exitCommand = new RelayCommand(parameter => { Exit(parameter); }, _ => true);
+            editConfigCommand = new RelayCommand(parameter => { EditConfig(parameter); }, _ => true);
+            aboutButtonCommand = new RelayCommand(parameter => { ViewAbout(parameter); }, _ => true);
+            releaseNotesCommand = new RelayCommand(parameter => { ViewReleaseNotes(parameter); }, _ => true);
+            editDriverCommand = new RelayCommand(parameter => { EditDriver(parameter); }, _ => true);
+            deleteDriverCommand = new RelayCommandAsync(parameter => DeleteDriverAsync(parameter), _ => true);
+            newDriverCommand = new RelayCommand(parameter => { NewDriver(parameter); }, _ => true);
+            editTruckCommand = new RelayCommand(parameter => { EditTruck(parameter); }, _ => true);
+            newTruckCommand = new RelayCommand(parameter => { NewTruck(parameter); }, _ => true);
+            deleteTruckCommand = new RelayCommandAsync(parameter => DeleteTruckAsync(parameter), _ => true);
+            addNewReportItemCommand = new RelayCommand(parameter => { AddNewReportItem(parameter); }, _ => true);
             // Submit is enabled only while the report has at least one row; delete only while a
             // row is selected.
             submitTodaysReportCommand = new RelayCommandAsync(SubmitTodaysReport, CanSubmitTodaysReport);
             deleteItemCommand = new RelayCommand(DeleteItem, CanDeleteItem);
-            selectLogCommand = new RelayCommand(SelectLog, action => true);
-            nextItemCommand = new RelayCommand(GoToNextItem, action => true);
-            firstChildCommand = new RelayCommand(GetFirstChild, action => true);
-            moveDateForwardCommand = new RelayCommand(MoveDateForward, action => true);
-            moveDateBackwardCommand = new RelayCommand(MoveDateBackward, action => true);
+            selectLogCommand = new RelayCommand(SelectLog, _ => true);
+            nextItemCommand = new RelayCommand(GoToNextItem, _ => true);
+            firstChildCommand = new RelayCommand(GetFirstChild, _ => true);
+            moveDateForwardCommand = new RelayCommand(MoveDateForward, _ => true);
+            moveDateBackwardCommand = new RelayCommand(MoveDateBackward, _ => true);
 
             // populate data-bound collections
             DriverList = new(dbContext.Drivers.ToList());
