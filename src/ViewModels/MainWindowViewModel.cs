@@ -197,7 +197,7 @@ namespace InfractionTracker.ViewModels
 
                 if (result == true)
                 {
-                    settingsService.AddOrUpdateConnectionString("PrimaryDb", openFileDialog.FileName.ToString());
+                    settingsService.AddOrUpdateConnectionString("PrimaryDb", openFileDialog.FileName);
                 }
                 else
                 {
@@ -349,11 +349,7 @@ namespace InfractionTracker.ViewModels
                     return;
                 }
 
-                // Only rebinds the local variable; the dialog's returned object is what gets
-                // tracked and saved.
-                driver = updatedDriver;
-
-                dbContext.Drivers.Update(driver);
+                dbContext.Drivers.Update(updatedDriver);
                 dbContext.SaveChanges();
             }
         }
@@ -448,8 +444,7 @@ namespace InfractionTracker.ViewModels
                     return;
                 }
 
-                truck = updatedTruck;
-                dbContext.Trucks.Update(truck);
+                dbContext.Trucks.Update(updatedTruck);
                 dbContext.SaveChanges();
                 // Replaces the collection, so the window is told to bind to the new one.
                 TruckList = new((from t in dbContext.Trucks select t).ToList());

@@ -79,7 +79,7 @@ namespace InfractionTracker.ViewModels
 
             if (openFileDialog.ShowDialog() == true)
             {
-                DbLocation = openFileDialog.FileName.ToString();
+                DbLocation = openFileDialog.FileName;
             }
         }
     }
