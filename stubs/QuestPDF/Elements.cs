@@ -254,7 +254,7 @@ namespace QuestPDF.Elements
 
         private static SKFont Font(TextStyle style)
         {
-            var weight = style.Weight ?? 400;
+            var weight = style.Weight ?? (int)SKFontStyleWeight.Normal;
             lock (typefaces)
             {
                 if (!typefaces.TryGetValue(weight, out var typeface))

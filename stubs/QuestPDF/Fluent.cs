@@ -87,8 +87,8 @@ namespace QuestPDF.Fluent
     {
         public static TextStyle FontColor(this TextStyle style, string color) => style with { Color = color };
         public static TextStyle FontSize(this TextStyle style, float value) => style with { Size = value };
-        public static TextStyle Bold(this TextStyle style) => style with { Weight = 700 };
-        public static TextStyle SemiBold(this TextStyle style) => style with { Weight = 600 };
+        public static TextStyle Bold(this TextStyle style) => style with { Weight = (int)SKFontStyleWeight.Bold };
+        public static TextStyle SemiBold(this TextStyle style) => style with { Weight = (int)SKFontStyleWeight.SemiBold };
         public static TextStyle LineHeight(this TextStyle style, float factor) => style with { LineHeight = factor };
     }
 
